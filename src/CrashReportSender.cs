@@ -4,7 +4,7 @@ using CrashReporterDotNET.DrDump;
 
 namespace CrashReporterDotNET
 {
-    internal class CrashReportSender
+    public class CrashReportSender
     {
         readonly ReportCrash _reportCrash;
         DrDumpService _doctorDumpService;
@@ -49,6 +49,9 @@ namespace CrashReporterDotNET
                 {
                     manualResetEvent.Set();
                 }
+
+                if (_doctorDumpService == null)
+                    InitialiseAndSendAnonymousReport();
 
                 // Subscribe before starting the send so a quick completion still sets the event.
                 _doctorDumpService.SendRequestCompleted += AdditionalDataSent;

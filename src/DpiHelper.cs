@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 namespace CrashReporterDotNET
 {
-    class DpiHelper 
+    public class DpiHelper 
     {
         ///DPI 96 -> 100% scaling, DPI 120 -> 125%, DPI 144 -> 150%, DPI 192 -> 200, etc
         public static float GetDpiScaleFactor()

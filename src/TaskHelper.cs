@@ -5,7 +5,7 @@ using System.Windows.Forms;
 
 namespace CrashReporterDotNET
 {
-    static class TaskHelper
+    public static class TaskHelper
     {
         public static void StartAndWait(Action action, TaskCreationOptions opcje = TaskCreationOptions.None)
         {

@@ -4,7 +4,7 @@ using System.Management;
 
 namespace CrashReporterDotNET
 {
-    static class WindowsHelper
+    public static class WindowsHelper
     {
         /// <summary>
         /// Version that Windows is running on

@@ -15,6 +15,7 @@ namespace Example
             }
             catch (Exception exception)
             {
+                Console.WriteLine(WindowsHelper.GetOSName(true) + ", DPI scale " + DpiHelper.GetDpiScaleFactor());
                 var silent = args.Length < 4;
                 var sender = new CrashReportSender(new ReportCrash
                 {

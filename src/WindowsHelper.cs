@@ -10,25 +10,25 @@ namespace CrashReporterDotNET
         /// Version that Windows is running on
         /// </summary>
         private static string _OSName = "";
+        private static string _fullOSName = "";
         public static string GetOSName(bool wytnijWersje = false)
         {
-            // The first result is cached, so a later call with a different wytnijWersje still
-            // returns the cached form.
-            if (_OSName!="")
-            {
-                return _OSName;
-            }
+            // The full name is cached, and each call cuts the form it asks for from it.
+            _OSName = _fullOSName;
             TaskHelper.StartAndWait(() =>
             {
                 try
                 {
-                    var caption = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem")
-                         .Get()
-                         .OfType<ManagementObject>()
-                         .Select(x => x.GetPropertyValue("Caption")).First();
-                    // The bitness suffix is appended here, so the shortened form counts it as a
-                    // word.
-                    _OSName = caption != null ? caption.ToString() + GetOSBitness() : "Unknown";
+                    if (_OSName == "")
+                    {
+                        var caption = new ManagementObjectSearcher("SELECT * FROM Win32_OperatingSystem")
+                             .Get()
+                             .OfType<ManagementObject>()
+                             .Select(x => x.GetPropertyValue("Caption")).First();
+                        // The bitness suffix is appended here, so the shortened form counts it as a
+                        // word.
+                        _fullOSName = _OSName = caption != null ? caption.ToString() + GetOSBitness() : "Unknown";
+                    }
                     if (wytnijWersje)
                     {
                         if (_OSName != "")

@@ -15,7 +15,6 @@ namespace CrashReporterDotNET
                 using (var g = Graphics.FromHwnd(IntPtr.Zero)) //or use from any control\form
                 {
                     dpix = g.DpiX;
-                    float dpiy = g.DpiY;
                 }
                 if (dpix == 0) return 1f;
                 // Scale is relative to 96 DPI, so 120 gives 1.25 and 144 gives 1.5. A zero DPI or
